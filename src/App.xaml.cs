@@ -1,0 +1,9 @@
+using System;
+using System.Windows;
+
+namespace IxvoRo
+{
+    public partial class App : Application
+    {
+    }
+}
