@@ -165,10 +165,10 @@ namespace IxvoRo
                     }
                     else
                     {
-                        // The setter is not used here, so the change is raised by hand to refresh
-                        // the tree and the breaking-news list.
-                        colNewsGroup.Clear();
-                        OnPropertyChanged("colNewsGroup");
+                        // A new empty collection goes through the setter, which refreshes the tree
+                        // and the breaking-news list and leaves the groups of the snapshot shown
+                        // before as they are.
+                        colNewsGroup = new ObservableCollection<NewsGroup>();
                     }
 
                     if (listPastNotiData.IndexOf(_CurPastNotiData) == 0)
