@@ -50,23 +50,12 @@ namespace IxvoRo
         /// </summary>
         private string GetValue(string _strSection, string _strKey)
         {
-            if (File.Exists(strFilePath) == false)
+            List<string> listLine = ReadLines();
+            int nInsertIndex;
+            int nIndex = FindKey(listLine, _strSection, _strKey, out nInsertIndex);
+            if (nIndex == -1)
                 return null;
-
-            string strSection = null;
-            foreach (string strLine in File.ReadAllLines(strFilePath))
-            {
-                string str = strLine.Trim();
-                if (str.StartsWith("[") && str.EndsWith("]"))
-                {
-                    strSection = str.Substring(1, str.Length - 2);
-                    continue;
-                }
-                int nIndex = str.IndexOf('=');
-                if (strSection == _strSection && nIndex > 0 && str.Substring(0, nIndex).Trim() == _strKey)
-                    return str.Substring(nIndex + 1).Trim();
-            }
-            return null;
+            return listLine[nIndex].Substring(listLine[nIndex].IndexOf('=') + 1).Trim();
         }
 
         /// <summary>
@@ -75,12 +64,41 @@ namespace IxvoRo
         /// </summary>
         private void SetValue(string _strSection, string _strKey, string _strValue)
         {
+            List<string> listLine = ReadLines();
+            int nInsertIndex;
+            int nIndex = FindKey(listLine, _strSection, _strKey, out nInsertIndex);
+            if (nIndex != -1)
+            {
+                listLine[nIndex] = _strKey + "=" + _strValue;
+            }
+            else
+            {
+                if (nInsertIndex == -1)
+                {
+                    listLine.Add("[" + _strSection + "]");
+                    nInsertIndex = listLine.Count;
+                }
+                listLine.Insert(nInsertIndex, _strKey + "=" + _strValue);
+            }
+            File.WriteAllLines(strFilePath, listLine);
+        }
+
+        private List<string> ReadLines()
+        {
             List<string> listLine = new List<string>();
             if (File.Exists(strFilePath))
                 listLine.AddRange(File.ReadAllLines(strFilePath));
+            return listLine;
+        }
 
+        /// <summary>
+        /// Returns the index of the key's line in the section, or -1. nInsertIndex is the index just
+        /// after the section's last line, or -1 when the section is missing.
+        /// </summary>
+        private int FindKey(List<string> listLine, string _strSection, string _strKey, out int nInsertIndex)
+        {
             string strSection = null;
-            int nInsertIndex = -1;
+            nInsertIndex = -1;
             for (int i = 0; i < listLine.Count; i++)
             {
                 string str = listLine[i].Trim();
@@ -96,22 +114,11 @@ namespace IxvoRo
 
                 int nIndex = str.IndexOf('=');
                 if (nIndex > 0 && str.Substring(0, nIndex).Trim() == _strKey)
-                {
-                    listLine[i] = _strKey + "=" + _strValue;
-                    File.WriteAllLines(strFilePath, listLine);
-                    return;
-                }
+                    return i;
                 if (str != "")
                     nInsertIndex = i + 1;
             }
-
-            if (nInsertIndex == -1)
-            {
-                listLine.Add("[" + _strSection + "]");
-                nInsertIndex = listLine.Count;
-            }
-            listLine.Insert(nInsertIndex, _strKey + "=" + _strValue);
-            File.WriteAllLines(strFilePath, listLine);
+            return -1;
         }
     }
 }
