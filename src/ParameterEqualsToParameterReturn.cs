@@ -14,7 +14,7 @@ namespace IxvoRo {
             object returnValue = null;
             if (splitResult.Length.Equals(4)) {
                 string[] compareValue = splitResult[0].Split(new string[] { "/" }, StringSplitOptions.None);
-                for (int i = 0; i < compareValue.Length; ++i) {
+                for (int i = 0; value != null && i < compareValue.Length; ++i) {
                     string cVal = compareValue[i];
                     object cVal_Converted = null;
                     //change string to enum

@@ -25,6 +25,9 @@ namespace IxvoRo {
 
                 double[] sourceSize = new double[] { double.Parse(_param[0]), double.Parse(_param[1]) };//source width, source height
                 FrameworkElement parent = values[1] as FrameworkElement;
+                if (parent == null) {
+                    return resultValue;
+                }
                 // Uses Width and Height, not ActualWidth, so an unset (NaN) size gives a NaN
                 // scale.
                 double[] resizeRatio = new double[] { parent.Width / sourceSize[0], parent.Height / sourceSize[1] };
