@@ -417,7 +417,7 @@ namespace IxvoRo
             {
                 // 검사하지 전에 이전 클릭의 여부를 검사해서   
                 // 더블클릭의 성립여부를 미리 확인한다. 
-                if (DClickTimer.IsEnabled && click_count == 0)
+                if (DClickTimer != null && DClickTimer.IsEnabled && click_count == 0)
                 {
                     // The first click is complete; the next mouse-up inside the window counts as
                     // the double-click.
@@ -426,7 +426,7 @@ namespace IxvoRo
                 }
 
                 // 더블클릭이 성립됨. 
-                if (DClickTimer.IsEnabled && click_count == 1)
+                if (DClickTimer != null && DClickTimer.IsEnabled && click_count == 1)
                 {
                     // Reset so a third press starts a new sequence instead of opening the link
                     // again.
