@@ -571,7 +571,8 @@ namespace IxvoRo
                     lineHeightCalc += ItemWidth;
                     if (havefirst == false && lineHeightCalc >= _offset.Y)
                     {
-                        firstVisibleItemIndex = colLineHeight.Count * childrenPerRow;
+                        havefirst = true;
+                        firstVisibleItemIndex = (colLineHeight.Count - 1) * childrenPerRow;
                     }
                     if (lineHeightCalc >= _offset.Y + _viewport.Height)
                     {
@@ -664,6 +665,9 @@ namespace IxvoRo
                 _extent = extent;
                 if (_owner != null)
                     _owner.InvalidateScrollInfo();
+                // A shrunk extent can leave the offset past its end, so it is clamped again.
+                if (_offset.Y > 0 && _offset.Y + _viewport.Height > _extent.Height)
+                    SetVerticalOffset(_offset.Y);
             }
 
             if (availableSize != _viewport)
@@ -843,6 +847,7 @@ namespace IxvoRo
         {
             _offset.X = 0;
             _offset.Y = 0;
+            SetVerticalOffset(0);
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)
