@@ -113,6 +113,12 @@ namespace IxvoRo {
             }
         }
 
+        protected override void OnClosed(EventArgs e) {
+            // Each dialog opens its own Run key handle, so it is released when the dialog closes.
+            runRegKey.Close();
+            base.OnClosed(e);
+        }
+
         private void comboNotiTerm_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e) {
             if (isInit == false) { return; }
 
