@@ -124,7 +124,6 @@ namespace IxvoRo
             }
             try
             {
-                File.ReadAllText(NotiFilePath);
                 string fileContents = File.ReadAllText(NotiFilePath);
                 XmlDocument document = new XmlDocument();
                 document.LoadXml(fileContents);
