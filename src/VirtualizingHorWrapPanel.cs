@@ -17,14 +17,14 @@ namespace IxvoRo
         public double ItemHeight
         {
             get { return (double)GetValue(ItemHeightProperty); }
-            set { SetValue(ItemHeightProperty, (double)value); }
+            set { SetValue(ItemHeightProperty, value); }
         }
         public static readonly DependencyProperty VirtualizingHorWrapPanel_MarginProperty =
             DependencyProperty.Register("VirtualizingHorWrapPanel_Margin", typeof(int), typeof(VirtualizingHorWrapPanel), new FrameworkPropertyMetadata(5));
         public int VirtualizingHorWrapPanel_Margin
         {
             get { return (int)GetValue(VirtualizingHorWrapPanel_MarginProperty); }
-            set { SetValue(VirtualizingHorWrapPanel_MarginProperty, (int)value); }
+            set { SetValue(VirtualizingHorWrapPanel_MarginProperty, value); }
         }
         protected override int CalculateChildrenPerRow(Size availableSize)
         {
@@ -56,7 +56,6 @@ namespace IxvoRo
             // The first call sets the viewport that GetVisibleRange reads. The second call, after
             // measuring, recomputes the extent from the row heights that GetVisibleRange rebuilt.
             UpdateScrollInfo(availableSize);
-            int childrenPerRow = CalculateChildrenPerRow(availableSize);
 
             int firstVisibleItemIndex, lastVisibleItemIndex;
             GetVisibleRange(out firstVisibleItemIndex, out lastVisibleItemIndex);
@@ -299,10 +298,10 @@ namespace IxvoRo
             {
                 sum += colLineHeight[i];
             }
-            double test = VirtualizingHorWrapPanel_Margin;
+            double rowMargin = VirtualizingHorWrapPanel_Margin;
             // Each item is offset by the leading margin plus one margin per earlier column. For
             // row 2 with ItemWidth 90 and margin 5: 2 * 90 + 5 * 3 = 195.
-            child.Arrange(new Rect(row * ItemWidth + test * (row + 1), sum
+            child.Arrange(new Rect(row * ItemWidth + rowMargin * (row + 1), sum
                 , ItemWidth, ItemHeight));
 
         }

@@ -21,7 +21,7 @@ namespace IxvoRo
         public double ItemWidth
         {
             get { return (double)GetValue(ItemWidthProperty); }
-            set { SetValue(ItemWidthProperty, (double)value); }
+            set { SetValue(ItemWidthProperty, value); }
         }
 
         public VirtualizingTilePanel()
@@ -246,9 +246,6 @@ namespace IxvoRo
             int childrenPerRow = CalculateChildrenPerRow(_extent);
             itemIndex -= childrenPerRow;
 
-            ItemsControl owner = ItemsControl.GetItemsOwner(this);
-            int itemCount = owner.HasItems ? owner.Items.Count : 0;
-
             if (itemIndex < 0)
             {
                 itemIndex += childrenPerRow;
@@ -274,10 +271,10 @@ namespace IxvoRo
             DependencyObject nextElement = null;
 
             int nextIndex = this.GetNextSectionClosestIndex(itemIndex);
-            int CC = this.CalculateChildrenPerRow(_extent);
+            int childrenPerRow = this.CalculateChildrenPerRow(_extent);
             double line = 0;
             // Summing through the target row gives that row's bottom edge.
-            for (int i = 0; i <= nextIndex / CC; i++)
+            for (int i = 0; i <= nextIndex / childrenPerRow; i++)
             {
                 line += colLineHeight[i];
             }
@@ -328,10 +325,10 @@ namespace IxvoRo
                 return;
             }
 
-            int CC = this.CalculateChildrenPerRow(_extent);
+            int childrenPerRow = this.CalculateChildrenPerRow(_extent);
             double line = 0;
             // Sums through the row that holds itemIndex + 1, giving that row's bottom.
-            for (int i = 0; i <= (itemIndex + 1) / CC; i++)
+            for (int i = 0; i <= (itemIndex + 1) / childrenPerRow; i++)
             {
                 line += colLineHeight[i];
             }
@@ -372,11 +369,11 @@ namespace IxvoRo
                 return;
             }
 
-            int CC = this.CalculateChildrenPerRow(_extent);
+            int childrenPerRow = this.CalculateChildrenPerRow(_extent);
             double line = 0;
             // Summing only the rows before the target gives its top edge, which is scrolled to the
             // viewport top if it is above it.
-            for (int i = 0; i < (itemIndex - 1) / CC; i++)
+            for (int i = 0; i < (itemIndex - 1) / childrenPerRow; i++)
             {
                 line += colLineHeight[i];
             }
@@ -413,9 +410,9 @@ namespace IxvoRo
             DependencyObject nextElement = null;
 
             int lastIndex = this.GetLastSectionClosestIndex(itemIndex);
-            int CC = this.CalculateChildrenPerRow(_extent);
+            int childrenPerRow = this.CalculateChildrenPerRow(_extent);
             double line = 0;
-            for (int i = 0; i < lastIndex / CC; i++)
+            for (int i = 0; i < lastIndex / childrenPerRow; i++)
             {
                 line += colLineHeight[i];
             }
