@@ -36,18 +36,18 @@ namespace IxvoRo {
                             // With a property name, a new targetType instance is built and that
                             // property is set; read-only properties are passed instead to a
                             // one-argument constructor.
-                            var _retValue = Activator.CreateInstance(targetType);
+                            var retValue = Activator.CreateInstance(targetType);
                             PropertyInfo propInfo = targetType.GetProperty(splitResult[2]);
 
-                            var _propValue = System.Convert.ChangeType(splitResult[1], propInfo.PropertyType);
+                            var propValue = System.Convert.ChangeType(splitResult[1], propInfo.PropertyType);
 
                             if (propInfo.CanWrite == false) {
-                                _retValue = Activator.CreateInstance(targetType, _propValue);
+                                retValue = Activator.CreateInstance(targetType, propValue);
                             } else {
-                                propInfo.SetValue(_retValue, _propValue);
+                                propInfo.SetValue(retValue, propValue);
                             }
 
-                            returnValue = _retValue;
+                            returnValue = retValue;
                             break;
                         }
                     }
@@ -63,18 +63,18 @@ namespace IxvoRo {
                             returnValue = Enum.Parse(targetType, splitResult[3]);
                         }
                     } else {
-                        var _retValue = Activator.CreateInstance(targetType);
+                        var retValue = Activator.CreateInstance(targetType);
                         PropertyInfo propInfo = targetType.GetProperty(splitResult[2]);
 
-                        var _propValue = System.Convert.ChangeType(splitResult[3], propInfo.PropertyType);
+                        var propValue = System.Convert.ChangeType(splitResult[3], propInfo.PropertyType);
 
                         if (propInfo.CanWrite == false) {
-                            _retValue = Activator.CreateInstance(targetType, _propValue);
+                            retValue = Activator.CreateInstance(targetType, propValue);
                         } else {
-                            propInfo.SetValue(_retValue, _propValue);
+                            propInfo.SetValue(retValue, propValue);
                         }
 
-                        returnValue = _retValue;
+                        returnValue = retValue;
                     }
                 }
             }

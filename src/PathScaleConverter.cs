@@ -37,17 +37,17 @@ namespace IxvoRo {
                 PathFigure figure = new PathFigure();
                 // Left open so the last point is not joined back to the start.
                 figure.IsClosed = false;
-                figure.StartPoint = (Point)Point.Parse(values[2].ToString());
+                figure.StartPoint = Point.Parse(values[2].ToString());
 
                 for (int i = 3; i < values.Length; ++i) {
-                    figure.Segments.Add(new LineSegment((Point)Point.Parse(values[i].ToString()), true));
+                    figure.Segments.Add(new LineSegment(Point.Parse(values[i].ToString()), true));
                 }
 
                 geometry.Figures.Add(figure);
                 geometry.Transform = new ScaleTransform(resizeRatio[0], resizeRatio[1]);
                 // Stroke grows with the larger of the two ratios, e.g. source 10*10 in a 20*30
                 // parent gives ratios 2 and 3 and thickness 6.
-                path.StrokeThickness = 2 * (((resizeRatio[0])) >= ((resizeRatio[1])) ? (resizeRatio[0]) : (resizeRatio[1]));
+                path.StrokeThickness = 2 * (resizeRatio[0] >= resizeRatio[1] ? resizeRatio[0] : resizeRatio[1]);
                 resultValue = geometry;
             }
             return resultValue;
