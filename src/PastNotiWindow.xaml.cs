@@ -505,9 +505,9 @@ namespace IxvoRo
                     PastNotiData theData = new PastNotiData(file, window);
                     listPastNotiData.Add(theData);
                 }
-                catch (Exception eee)
+                catch (Exception ex)
                 {
-                    Trace.WriteLine(eee.Message);
+                    Trace.WriteLine(ex.Message);
                 }
             }
         }
