@@ -662,9 +662,6 @@ namespace IxvoRo
                 _extent = extent;
                 if (_owner != null)
                     _owner.InvalidateScrollInfo();
-                // A shrunk extent can leave the offset past its end, so it is clamped again.
-                if (_offset.Y > 0 && _offset.Y + _viewport.Height > _extent.Height)
-                    SetVerticalOffset(_offset.Y);
             }
 
             if (availableSize != _viewport)
@@ -673,6 +670,11 @@ namespace IxvoRo
                 if (_owner != null)
                     _owner.InvalidateScrollInfo();
             }
+
+            // A shrunk extent or a taller viewport can leave the offset past the end, so it is
+            // clamped again once both are current.
+            if (_offset.Y > 0 && _offset.Y + _viewport.Height > _extent.Height)
+                SetVerticalOffset(_offset.Y);
         }
 
         #endregion
